@@ -183,7 +183,7 @@ public class MothHeadController : MonoBehaviour
         targetDirection = Vector3.zero;
         moveDirection = Vector3.zero;
 
-        if (controlScheme == PlayerManager.ControlScheme.FREE)
+        if (controlScheme == PlayerManager.ControlScheme.CAMERARELATIVE)
         {
             UpdateRelativeCameraMovement();
         }
