@@ -63,8 +63,37 @@ public class PlayerRig
         rig.manager.controlScheme = controlScheme;
         rig.root.AddComponent<CharacterReSpawn>();
 
-        // The moth head walks on the ground and carries the moth on its attachment point.
+        // The moth rides on the head until it detaches; its behaviours start before the head's, as
+        // the head's start may detach it.
         rig.head = Child("MothHead", rig.root, Vector3.zero);
+        GameObject attachmentPoint = Child("AttachmentPoint", rig.head, new Vector3(0, 1.2f, 0));
+        rig.moth = Child("Moth", rig.root, attachmentPoint.transform.position);
+        rig.moth.tag = "PlayerMoth";
+        CharacterController mothShape = rig.moth.AddComponent<CharacterController>();
+        mothShape.height = 0.4f;
+        mothShape.radius = 0.2f;
+        rig.mothController = rig.moth.AddComponent<MothController>();
+        rig.mothController.controlType = MothController.ControlType.CAMERARELATIVE;
+        rig.mothController.attachmentPoint = attachmentPoint.transform;
+        MothAnimationController mothAnimations = rig.moth.GetComponent<MothAnimationController>();
+        mothAnimations.idle = Clip("moth_idle");
+        mothAnimations.walk = Clip("moth_walk");
+        mothAnimations.idleFly = Clip("moth_idleFly");
+        mothAnimations.run = Clip("moth_run");
+        mothAnimations.idleWalk_OFF = Clip("moth_idleWalk_OFF");
+        mothAnimations.walk_OFF = Clip("moth_walk_OFF");
+        AddAnimation(rig.moth, mothAnimations.idle, mothAnimations.walk, mothAnimations.idleFly,
+            mothAnimations.run, mothAnimations.idleWalk_OFF, mothAnimations.walk_OFF);
+        GameObject mothSound = Child("MothSound", rig.moth, Vector3.zero);
+        rig.mothAudio = mothSound.AddComponent<AudioSource>();
+        mothSound.AddComponent<MothSoundHookController>().flyCycle = new AudioClip[] { Sound("fly") };
+        GameObject bodyLight = Child("BodyLight", rig.moth, Vector3.zero);
+        rig.bodyLight = bodyLight.AddComponent<Light>();
+        rig.bodyLight.enabled = false;
+        AddAnimation(bodyLight, Clip("bodylight_pulse"));
+        BodySpotlight bodySpotlight = bodyLight.AddComponent<BodySpotlight>();
+
+        // The moth head walks on the ground and carries the moth on its attachment point.
         rig.head.tag = "PlayerMothHead";
         CharacterController headShape = rig.head.AddComponent<CharacterController>();
         headShape.height = 1.0f;
@@ -93,34 +122,7 @@ public class PlayerRig
         rig.headController.attachment = attachment;
         rig.stomachLight = Child("StomachLight", rig.head, new Vector3(0, 0.5f, 0)).AddComponent<Light>();
         rig.headController.stomachPointLight = rig.stomachLight;
-        GameObject attachmentPoint = Child("AttachmentPoint", rig.head, new Vector3(0, 1.2f, 0));
-
-        // The moth rides on the head until it detaches.
-        rig.moth = Child("Moth", rig.root, attachmentPoint.transform.position);
-        rig.moth.tag = "PlayerMoth";
-        CharacterController mothShape = rig.moth.AddComponent<CharacterController>();
-        mothShape.height = 0.4f;
-        mothShape.radius = 0.2f;
-        rig.mothController = rig.moth.AddComponent<MothController>();
-        rig.mothController.controlType = MothController.ControlType.CAMERARELATIVE;
-        rig.mothController.attachmentPoint = attachmentPoint.transform;
-        MothAnimationController mothAnimations = rig.moth.GetComponent<MothAnimationController>();
-        mothAnimations.idle = Clip("moth_idle");
-        mothAnimations.walk = Clip("moth_walk");
-        mothAnimations.idleFly = Clip("moth_idleFly");
-        mothAnimations.run = Clip("moth_run");
-        mothAnimations.idleWalk_OFF = Clip("moth_idleWalk_OFF");
-        mothAnimations.walk_OFF = Clip("moth_walk_OFF");
-        AddAnimation(rig.moth, mothAnimations.idle, mothAnimations.walk, mothAnimations.idleFly,
-            mothAnimations.run, mothAnimations.idleWalk_OFF, mothAnimations.walk_OFF);
-        GameObject mothSound = Child("MothSound", rig.moth, Vector3.zero);
-        rig.mothAudio = mothSound.AddComponent<AudioSource>();
-        mothSound.AddComponent<MothSoundHookController>().flyCycle = new AudioClip[] { Sound("fly") };
-        GameObject bodyLight = Child("BodyLight", rig.moth, Vector3.zero);
-        rig.bodyLight = bodyLight.AddComponent<Light>();
-        rig.bodyLight.enabled = false;
-        AddAnimation(bodyLight, Clip("bodylight_pulse"));
-        rig.headController.bodySpotLight = bodyLight.AddComponent<BodySpotlight>();
+        rig.headController.bodySpotLight = bodySpotlight;
         rig.headController.mothController = rig.mothController;
 
         // The camera follows the head, or the moth while it flies.
