@@ -16,13 +16,17 @@ public class PlayerRig
     public Light bodyLight, stomachLight;
     public AudioSource headAudio, mothAudio;
 
-    public static AnimationClip Clip(string name, float length = 1f)
+    public static AnimationClip Clip(string name, float length = 1f, WrapMode wrapMode = WrapMode.Default)
     {
         AnimationClip clip = new AnimationClip();
         clip.name = name;
         clip.length = length;
+        clip.wrapMode = wrapMode;
         return clip;
     }
+
+    // The cycles loop; the transitions play once.
+    static AnimationClip Loop(string name) { return Clip(name, 1f, WrapMode.Loop); }
 
     public static AudioClip Sound(string name, float length = 1f)
     {
@@ -76,12 +80,12 @@ public class PlayerRig
         rig.mothController.controlType = MothController.ControlType.CAMERARELATIVE;
         rig.mothController.attachmentPoint = attachmentPoint.transform;
         MothAnimationController mothAnimations = rig.moth.GetComponent<MothAnimationController>();
-        mothAnimations.idle = Clip("moth_idle");
-        mothAnimations.walk = Clip("moth_walk");
-        mothAnimations.idleFly = Clip("moth_idleFly");
-        mothAnimations.run = Clip("moth_run");
-        mothAnimations.idleWalk_OFF = Clip("moth_idleWalk_OFF");
-        mothAnimations.walk_OFF = Clip("moth_walk_OFF");
+        mothAnimations.idle = Loop("moth_idle");
+        mothAnimations.walk = Loop("moth_walk");
+        mothAnimations.idleFly = Loop("moth_idleFly");
+        mothAnimations.run = Loop("moth_run");
+        mothAnimations.idleWalk_OFF = Loop("moth_idleWalk_OFF");
+        mothAnimations.walk_OFF = Loop("moth_walk_OFF");
         AddAnimation(rig.moth, mothAnimations.idle, mothAnimations.walk, mothAnimations.idleFly,
             mothAnimations.run, mothAnimations.idleWalk_OFF, mothAnimations.walk_OFF);
         GameObject mothSound = Child("MothSound", rig.moth, Vector3.zero);
@@ -90,7 +94,7 @@ public class PlayerRig
         GameObject bodyLight = Child("BodyLight", rig.moth, Vector3.zero);
         rig.bodyLight = bodyLight.AddComponent<Light>();
         rig.bodyLight.enabled = false;
-        AddAnimation(bodyLight, Clip("bodylight_pulse"));
+        AddAnimation(bodyLight, Loop("bodylight_pulse"));
         BodySpotlight bodySpotlight = bodyLight.AddComponent<BodySpotlight>();
 
         // The moth head walks on the ground and carries the moth on its attachment point.
@@ -104,9 +108,9 @@ public class PlayerRig
         rig.headController.detachedCollisionRadius = 0.4f;
         rig.headController.detachedCollisionOffset = 0.4f;
         MothHeadAnimationController headAnimations = rig.head.GetComponent<MothHeadAnimationController>();
-        headAnimations.idle = Clip("head_idle");
-        headAnimations.walk = Clip("head_walk");
-        headAnimations.run = Clip("head_run");
+        headAnimations.idle = Loop("head_idle");
+        headAnimations.walk = Loop("head_walk");
+        headAnimations.run = Loop("head_run");
         headAnimations.idle2Dormant = Clip("head_idle2Dormant");
         headAnimations.dormant2Idle = Clip("head_dormant2Idle");
         headAnimations.dieLeft = Clip("head_dieLeft");
