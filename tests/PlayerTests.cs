@@ -391,9 +391,197 @@ public class PlayerTests : SceneTest
         Assert.True(trigger.source.isPlaying);
 
         trigger.source.Stop();
+        trigger.Disable();
+        Press("Jump");
+        Assert.False(trigger.source.isPlaying);
+        trigger.Activate();
+        Engine.Step();
         rig.moth.transform.position = new Vector3(10, 1.5f, 0);
         Engine.Step();
         Press("Jump");
         Assert.False(trigger.source.isPlaying);
+    }
+
+    [Fact]
+    public void TurnCameraFollowsItsTargetTurnsAroundItAndIsHandedAway()
+    {
+        PlayerRig rig = Rig();
+        Transform cam = rig.camera.transform;
+        Vector3 behind = new Vector3(-4, 2, 0);
+        Hold("RightHorizontal", 0.9f);
+        Engine.Run(1);
+        Near(behind, cam.position, 0.2f);
+        Assert.True(cam.forward.x > 0.8f);
+        Press("Jump");
+        Engine.Run(1.5f);
+        Near(rig.moth.transform.position + behind, cam.position, 0.2f);
+        Press("Jump");
+        Engine.Run(2);
+        Near(rig.head.transform.position + behind, cam.position, 0.2f);
+        rig.turnCamera.Deactivate();
+        Vector3 held = cam.position;
+        Hold("Vertical", 1);
+        Near(held, cam.position, 0.001f);
+        rig.turnCamera.Activate();
+        Engine.Run(2);
+        Near(rig.head.transform.position + behind, cam.position, 0.2f);
+    }
+
+    [Fact]
+    public void LockedCameraSwingsBehindItsTargetAndReSpawnPutsItThereAtOnce()
+    {
+        foreach (PlayerManager.ControlScheme scheme in new[] { PlayerManager.ControlScheme.CAMERALOCKED, PlayerManager.ControlScheme.CAMERARELATIVE })
+        {
+            Engine.Reset();
+            PlayerRig rig = Rig(PlayerManager.StartState.ATTACHED, scheme);
+            rig.head.transform.rotation = Quaternion.Euler(0, 90, 0);
+            Engine.Run(2);
+            bool locked = scheme == PlayerManager.ControlScheme.CAMERALOCKED;
+            Near(locked ? new Vector3(-4, 2, 0) : new Vector3(0, 2, -4), rig.camera.transform.position, 0.2f);
+            rig.turnCamera.ReSpawn();
+            Near(new Vector3(-4, 2, 0), rig.camera.transform.position, 0.001f);
+        }
+    }
+
+    [Fact]
+    public void DeathTriggerKillsItsBodyThroughThePlayerManager()
+    {
+        PlayerRig rig = Rig();
+        DeathTrigger trap = Add<DeathTrigger>("Trap", new Vector3(0, 0.5f, 3));
+        trap.triggerType = BaseTrigger.TriggerType.TRIGGER;
+        trap.triggerTag = "PlayerMothHead";
+        trap.deathBody = PlayerManager.PlayerType.MOTHHEAD;
+        trap.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        Hold("Vertical", 1);
+        Assert.True(Plays(rig.head, "head_dieLeft"));
+        Engine.Run(2.1f);
+        Assert.False(rig.headController.IsAttached);
+    }
+
+    static void Zone(float z, bool moth, bool head)
+    {
+        DeathZone zone = Add<DeathZone>("DeathZone");
+        zone.deathForMoth = moth;
+        zone.deathForMothHead = head;
+        BoxCollider volume = new GameObject("Volume").AddComponent<BoxCollider>();
+        volume.transform.parent = zone.transform;
+        volume.transform.position = new Vector3(0, 1, z);
+        volume.size = new Vector3(4, 2, 1);
+        volume.isTrigger = true;
+        volume.gameObject.AddComponent<DeathZoneHelper>();
+    }
+
+    [Fact]
+    public void DeathZonesKillTheMothOrTheHeadByTagUnlessExempt()
+    {
+        PlayerRig rig = Rig();
+        Zone(3, true, false);
+        Zone(6, false, true);
+        Hold("Vertical", 2.5f);
+        Assert.InRange(rig.head.transform.position.z, 5, 6);
+        Assert.True(Plays(rig.head, "head_dieLeft"));
+        Engine.Run(4.1f);
+        Assert.False(rig.headController.IsAttached);
+        Hold("Vertical", 1.5f);
+        Vector3 dead = rig.moth.transform.position;
+        Assert.InRange(dead.z, 2, 3);
+        Hold("Vertical", 0.2f);
+        Near(dead, rig.moth.transform.position, 0.001f);
+        Assert.True(Fade(rig) > 0);
+    }
+
+    [Fact]
+    public void PoiCutSceneTakesTheCameraShowsItsTargetAndGivesItBack()
+    {
+        PlayerRig rig = Rig();
+        Engine.Run(3);
+        rig.dof.focalSize = 0.2f;
+        rig.dof.aperture = 3;
+        rig.dof.target = rig.head.transform;
+        ActivatePoi poi = Add<ActivatePoi>("Poi", new Vector3(10, 0, 5));
+        poi.showTarget = new GameObject("Show").transform;
+        poi.showTarget.position = new Vector3(10, 0, 10);
+        poi.clip2Play = PlayerRig.Clip("pan", 5);
+        Engine.Step();
+        Assert.Same(poi.showTarget, rig.dof.target);
+        Vector3 held = rig.camera.transform.position;
+        Hold("Vertical", 1);
+        Near(held, rig.camera.transform.position, 0.001f);
+        Engine.Run(1.3f);
+        Assert.False(rig.mothController.enabled || rig.headController.enabled);
+        Assert.True(Fade(rig) > 0.5f);
+        Engine.Run(0.7f);
+        Assert.Null(rig.camera.transform.parent);
+        Assert.True(Plays(rig.camera, "pan"));
+        Assert.Equal(5, rig.dof.focalLength, 3);
+        Engine.Run(7);
+        Assert.Same(rig.root.transform, rig.camera.transform.parent);
+        Assert.True(rig.mothController.enabled && rig.headController.enabled && !rig.camera.animation.isPlaying);
+        Assert.True(rig.dof.aperture == 1 && rig.dof.blur == 5.5f && rig.dof.focalSize == 0.2f && rig.dof.target == rig.head.transform);
+        Engine.Run(0.5f);
+        Assert.False(poi.gameObject.active);
+
+        // Escape aborts into Finish; a poi that is not one-shot stays on.
+        poi = Add<ActivatePoi>("Poi2", new Vector3(10, 0, 5));
+        poi.showTarget = rig.head.transform;
+        poi.clip2Play = PlayerRig.Clip("pan", 5);
+        poi.oneShot = false;
+        Engine.Run(3);
+        Input.SetKey(KeyCode.Escape, true);
+        Engine.Run(2.3f);
+        Assert.Same(rig.root.transform, rig.camera.transform.parent);
+        Assert.True(rig.mothController.enabled && !rig.camera.animation.isPlaying && poi.gameObject.active);
+    }
+
+    [Fact]
+    public void PoiCameraSwapsWithTheMothCameraOnceEachWay()
+    {
+        PlayerRig rig = Rig();
+        Camera moth = rig.camera.camera, cam = Add<Camera>("PoiCamera", new Vector3(0, 4, -4));
+        cam.gameObject.AddComponent<DofController>();
+        PoiCamera poi = cam.gameObject.AddComponent<PoiCamera>();
+        poi.mothCamera = moth;
+        poi.target = rig.head.transform;
+        moth.cullingMask = 5;
+        Engine.Step();
+        Assert.True(!cam.enabled && moth.enabled && cam.cullingMask == 5);
+        poi.Activate();
+        Assert.True(cam.enabled && !moth.enabled);
+        moth.enabled = true;
+        poi.Activate();
+        Assert.True(moth.enabled);
+        moth.enabled = false;
+        poi.Deactivate();
+        Assert.True(!cam.enabled && moth.enabled);
+        poi.Deactivate();
+        Hold("Vertical", 1);
+        Assert.Equal(Vector3.Distance(cam.transform.position, rig.head.transform.position), cam.GetComponent<DofController>().focalLength, 2);
+    }
+
+    [Fact]
+    public void BoidsSpawnInTheControllerAndFlockTowardTheTargetWithinTheirSpeeds()
+    {
+        BoidController flock = Add<BoidController>("Flock", new Vector3(0, 5, 0));
+        flock.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 2, 4);
+        flock.prefab = Add<BoidFlocking>("Boid", new Vector3(50, 0, 0));
+        flock.target = new GameObject("Target").transform;
+        flock.target.position = new Vector3(0, 5, 20);
+        flock.flockSize = 10;
+        flock.minVelocity = 1;
+        flock.maxVelocity = 3;
+        Engine.Step();
+        BoidFlocking[] boids = flock.GetComponentsInChildren<BoidFlocking>();
+        Assert.Equal(10, boids.Length);
+        foreach (BoidFlocking boid in boids)
+            Assert.True(Vector3.Distance(Vector3.zero, boid.transform.localPosition) < 3 && boid.controller == flock);
+        Engine.Run(3);
+        Vector3 center = Vector3.zero;
+        foreach (BoidFlocking boid in boids)
+        {
+            Assert.InRange(boid.velocity.magnitude, 0.99f, 3.01f);
+            center += boid.transform.localPosition / 10;
+        }
+        Assert.True(center.z > 3);
+        Near(new Vector3(50, 0, 0), flock.prefab.transform.position, 0.001f);
     }
 }
