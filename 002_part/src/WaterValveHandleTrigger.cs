@@ -12,8 +12,8 @@ public class WaterValveHandleTrigger : MonoBehaviour {
 			
 			foreach(GameObject obj in targets)
 			{
-				// SendMessage requires a receiver, so each target must have a TriggerStart method.
-				obj.SendMessage("TriggerStart");
+				// Fires each target trigger from outside (chained firing: only triggers of type OTHER act).
+				obj.SendMessage("OutsideTrigger");
 			}
 			disabled = true;
 		}
