@@ -72,6 +72,18 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
+    public void HeadStandsOnItsGroundAndFallsPastItsEdge()
+    {
+        PlayerRig rig = PlayerRig.Build();
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(1);
+        Assert.True(rig.head.transform.position.z > 1);
+        Assert.Equal(0f, rig.head.transform.position.y, 4);
+        Engine.Run(9);
+        Assert.True(rig.head.transform.position.y < -1);
+    }
+
+    [Fact]
     public void P10_CaughtInWebHandsTheMothToPhysics()
     {
         PlayerRig rig = PlayerRig.Build(PlayerManager.StartState.DETACHED);

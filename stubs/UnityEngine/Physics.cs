@@ -290,7 +290,7 @@ namespace UnityEngine
         {
             return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
         }
-        /// The nearest collider the ray enters within distance; one the ray starts inside is not hit.
+        /// The nearest collider the ray enters within distance; one the ray starts inside (or on) is not hit.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
             hitInfo = new RaycastHit();
@@ -316,7 +316,7 @@ namespace UnityEngine
             return found;
         }
 
-        static bool Inside(Bounds b, Vector3 p) { return Overlaps(b, new Bounds(p, Vector3.zero), -Eps); }
+        static bool Inside(Bounds b, Vector3 p) { return Overlaps(b, new Bounds(p, Vector3.zero), Eps); }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
