@@ -220,7 +220,11 @@ namespace UnityEngine
                 normal[i] = d > 0 ? -1 : 1;
                 foreach (KeyValuePair<Collider, float> a in ahead)
                     if (a.Value <= allowed + Eps)
-                        hits.Add(new ControllerColliderHit { collider = a.Key, point = a.Key.ClosestPointOnBounds(self.bounds.center), normal = normal, moveDirection = motion.normalized });
+                        hits.Add(new ControllerColliderHit
+                        {
+                            collider = a.Key, point = a.Key.ClosestPointOnBounds(self.bounds.center),
+                            normal = normal, moveDirection = motion.normalized
+                        });
             }
             return flags;
         }
@@ -265,7 +269,9 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (Overlaps(a.bounds, b.bounds, trigger ? 0 : Skin)) (trigger ? triggers : touches).Add(new KeyValuePair<Collider, Collider>(a, b));
                 }
-            List<KeyValuePair<Collider, Collider>> entered = new List<KeyValuePair<Collider, Collider>>(), exited = new List<KeyValuePair<Collider, Collider>>(), hit = new List<KeyValuePair<Collider, Collider>>();
+            List<KeyValuePair<Collider, Collider>> entered = new List<KeyValuePair<Collider, Collider>>();
+            List<KeyValuePair<Collider, Collider>> exited = new List<KeyValuePair<Collider, Collider>>();
+            List<KeyValuePair<Collider, Collider>> hit = new List<KeyValuePair<Collider, Collider>>();
             foreach (KeyValuePair<Collider, Collider> p in triggers) if (!triggerPairs.Contains(p)) entered.Add(p);
             foreach (KeyValuePair<Collider, Collider> p in triggerPairs) if (!triggers.Contains(p) && Counts(p.Key) && Counts(p.Value)) exited.Add(p);
             foreach (KeyValuePair<Collider, Collider> p in touches) if (!touchPairs.Contains(p)) hit.Add(p);
