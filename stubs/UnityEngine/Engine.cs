@@ -19,6 +19,9 @@ namespace UnityEngine
         /// An empty scene, time 0, all input released, no level loaded.
         public static void Reset()
         {
+            // The old scene is gone: what still refers to it (a script's static cache) sees it destroyed.
+            foreach (GameObject g in objects) g.destroyed = true;
+            foreach (Component c in components) c.destroyed = true;
             objects.Clear();
             components.Clear();
             destroyQueue.Clear();
