@@ -22,7 +22,7 @@ namespace UnityEngine
 
     public class Object
     {
-        string objectName;
+        string objectName = "";
         internal bool destroyed;
         public HideFlags hideFlags;
 
