@@ -479,12 +479,12 @@ public class PlayerTests : SceneTest
         Engine.Run(0.5f);
         Assert.False(poi.gameObject.active);
 
-        // Escape aborts into Finish; a poi that is not one-shot stays on.
+        // Escape aborts into Finish, even before the camera was taken; a poi that is not one-shot stays on.
         poi = Add<ActivatePoi>("Poi2", new Vector3(10, 0, 5));
         poi.showTarget = rig.head.transform;
         poi.clip2Play = PlayerRig.Clip("pan", 5);
         poi.oneShot = false;
-        Engine.Run(3);
+        Engine.Run(1);
         Input.SetKey(KeyCode.Escape, true);
         Engine.Run(2.3f);
         Assert.True(cam.parent == rig.root.transform && rig.mothController.enabled && poi.gameObject.active);

@@ -46,7 +46,9 @@ public void InitTarget(Transform t) {
 /// </summary>
 IEnumerator Start () {
 
-    // take the main cam away from the player view
+    // take the main cam away from the player view; the old parent is kept for Finish to restore,
+    // also when the cut-scene is aborted before the camera is unparented
+    originalParent = Camera.main.transform.parent;
     Camera.main.gameObject.GetComponent<ThirdPersonTurnCamera>().Deactivate();
 
     // RetrieveValues is sent with this, so the receiver can fill the initial values through the
@@ -75,9 +77,7 @@ IEnumerator Start () {
     
     var distanceToPoi = (showTarget.position - transform.position).magnitude;
     Camera.main.SendMessage ("SetDofDistance", distanceToPoi);
-    originalParent = Camera.main.transform.parent;
-    // The camera is unparented so the clip animates it in world space, and the old parent is kept
-    // for Finish to restore.
+    // The camera is unparented so the clip animates it in world space.
     Camera.main.transform.parent = null;
     Camera.main.animation.clip = clip2Play;
     Camera.main.animation.Play();
