@@ -100,18 +100,6 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T1_TagTriggerFiresWhenItsTagEnters()
-    {
-        AudioTrigger t = Sound(Vector3.zero, BaseTrigger.TriggerType.TRIGGER);
-        Transform moth = Mover("PlayerMoth", new Vector3(5, 0, 0));
-        Engine.Step();
-        Assert.False(t.source.isPlaying);
-        moth.position = Vector3.zero;
-        Engine.Step();
-        Assert.True(t.source.isPlaying);
-    }
-
-    [Fact]
     public void T1_EnterExitBothAndTag()
     {
         AudioTrigger enter = Sound(Vector3.zero, BaseTrigger.TriggerType.TRIGGER);
