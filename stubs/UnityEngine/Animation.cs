@@ -210,18 +210,13 @@ namespace UnityEngine
         /// The event's parameter of the type the receiver's method takes (none: null).
         static object Argument(Type type, AnimationEvent e)
         {
-            for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (m.Name != e.functionName || ps.Length != 1) continue;
-                    Type p = ps[0].ParameterType;
-                    if (p == typeof(int)) return e.intParameter;
-                    if (p == typeof(float)) return e.floatParameter;
-                    if (p == typeof(string)) return e.stringParameter;
-                    return e.objectReferenceParameter;
-                }
-            return null;
+            MethodInfo m = Array.Find(Engine.Declared(type, e.functionName), x => x.GetParameters().Length == 1);
+            if (m == null) return null;
+            Type p = m.GetParameters()[0].ParameterType;
+            if (p == typeof(int)) return e.intParameter;
+            if (p == typeof(float)) return e.floatParameter;
+            if (p == typeof(string)) return e.stringParameter;
+            return e.objectReferenceParameter;
         }
 
         internal override void CopyFrom(Component other)

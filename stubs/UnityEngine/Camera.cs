@@ -85,31 +85,16 @@ namespace UnityEngine
             for (int i = 0; i < effects.Count; i++)
             {
                 RenderTexture destination = i == effects.Count - 1 ? target : RenderTexture.GetTemporary(w, h);
-                try { OnRenderImage(effects[i].GetType()).Invoke(effects[i], new object[] { source, destination }); }
-                catch (TargetInvocationException ex)
-                {
-                    Debug.LogError(ex.InnerException.GetType().Name + ": " + ex.InnerException.Message + "\n" + ex.InnerException.StackTrace);
-                }
+                Engine.Invoke(effects[i], OnRenderImage(effects[i].GetType()), new object[] { source, destination });
                 RenderTexture.ReleaseTemporary(source);
                 source = destination;
             }
         }
 
-        static readonly Dictionary<Type, MethodInfo> onRenderImage = new Dictionary<Type, MethodInfo>();
-
-        /// OnRenderImage(source, destination) of the most derived type that declares an OnRenderImage, at any visibility.
+        /// OnRenderImage(source, destination) of the most derived type that declares an OnRenderImage.
         static MethodInfo OnRenderImage(Type type)
         {
-            MethodInfo found;
-            if (onRenderImage.TryGetValue(type, out found)) return found;
-            for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                MethodInfo[] ms = Array.FindAll(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly), m => m.Name == "OnRenderImage");
-                if (ms.Length == 0) continue;
-                found = Array.Find(ms, m => m.GetParameters().Length == 2);
-                break;
-            }
-            return onRenderImage[type] = found;
+            return Array.Find(Engine.Declared(type, "OnRenderImage"), m => m.GetParameters().Length == 2);
         }
     }
 

@@ -179,7 +179,7 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
 
         /// The methods of that name declared by the most derived type that declares one, at any visibility.
-        static MethodInfo[] Declared(Type type, string name)
+        internal static MethodInfo[] Declared(Type type, string name)
         {
             string key = type.AssemblyQualifiedName + ":" + name;
             MethodInfo[] found;
@@ -222,17 +222,22 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(b.GetType(), name, value);
             if (m == null) return false;
+            Invoke(b, m, m.GetParameters().Length == 0 ? null : new object[] { value });
+            return true;
+        }
+
+        /// Calls a message's method with its arguments; an IEnumerator result runs as a coroutine.
+        internal static void Invoke(MonoBehaviour b, MethodInfo m, object[] args)
+        {
             try
             {
-                object r = m.Invoke(b, m.GetParameters().Length == 0 ? null : new object[] { value });
-                IEnumerator e = r as IEnumerator;
+                IEnumerator e = m.Invoke(b, args) as IEnumerator;
                 if (e != null) StartCoroutine(b, e, null);
             }
             catch (TargetInvocationException ex)
             {
                 Debug.LogError(ex.InnerException.GetType().Name + ": " + ex.InnerException.Message + "\n" + ex.InnerException.StackTrace);
             }
-            return true;
         }
 
         // ---- coroutines ----
