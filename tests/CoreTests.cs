@@ -167,7 +167,7 @@ public class CoreTests : SceneTest
     public void AIFishSwimsAroundItsCentreOnItsOwnHeight()
     {
         Transform centre = new GameObject("Centre").transform;
-        centre.position = new Vector3(5, -1, 5);
+        centre.position = new Vector3(5, -3, 5);
         AIFish fish = Add<AIFish>("Fish", new Vector3(5, -1, 5));
         fish.centerAround = centre;
         AIFish lost = Add<AIFish>("Lost");

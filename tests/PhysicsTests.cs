@@ -239,7 +239,11 @@ public class PhysicsTests : SceneTest
         fly.gameObject.AddComponent<Animation>();
         Engine.Run(1);
         Assert.False(fly.enabled);
-        Assert.True(fly.rigidbody.useGravity && fly.transform.position.y < -3);
+        Vector3 p = fly.transform.position;
+        Engine.Run(1);
+        // Its flight is over: it only falls.
+        Assert.True(fly.rigidbody.useGravity && fly.transform.position.y < p.y - 3);
+        Assert.Equal(new Vector2(p.x, p.z), new Vector2(fly.transform.position.x, fly.transform.position.z));
     }
 
     [Fact]

@@ -99,11 +99,16 @@ public class PlayerTests : SceneTest
         Assert.True(cam.forward.x > 0.5f);
         Near(Flat(cam.forward), head.forward);
         Vector3 along = Flat(cam.forward);
-        Hold("Vertical", 1);
+        Input.SetAxis("Vertical", 1);
+        Engine.Run(1);
         Near(along, Flat(head.position - start), 0.15f);
         Near(Flat(cam.forward), head.forward);
-        // Past trotAfterSeconds of game time, the locked walk trots from its first frames.
+        // A walk begun after 3 s of play walks for its first trotAfterSeconds, then trots.
+        Engine.Run(1.9f);
+        Assert.True(Plays(rig.head, "head_walk"));
+        Engine.Run(0.6f);
         Assert.True(Plays(rig.head, "head_run"));
+        Input.SetAxis("Vertical", 0);
         Engine.Run(0.1f);
         Assert.True(Plays(rig.head, "head_idle"));
         // Without turn input the camera swings back behind the head's facing.

@@ -45,12 +45,14 @@ public class PluginTests : SceneTest
         trigger.pathName = "Cave";
         trigger.objectToFollowPath = bat;
         trigger.time = 2;
+        trigger.easeType = iTween.EaseType.easeInQuad;
 
         Engine.Run(0.5f);
-        Near(new Vector3(0, 0, 1), bat.transform.position, 0.05f);
+        Assert.Single(bat.GetComponents<iTween>());
+        Near(new Vector3(0, 0, 0.25f), bat.transform.position, 0.05f);
         Near(Vector3.forward, bat.transform.forward);
         Engine.Run(1);
-        Near(new Vector3(1, 0, 2), bat.transform.position, 0.05f);
+        Near(new Vector3(0.25f, 0, 2), bat.transform.position, 0.05f);
         Near(Vector3.right, bat.transform.forward);
         Engine.Run(1);
         Near(new Vector3(2, 0, 2), bat.transform.position, 1e-4f);

@@ -13,7 +13,7 @@ public class AIFish : MonoBehaviour {
 	
 	// Use this for initialization
 	public void Start () {
-		// The height is captured once here, so every target picked later stays on this horizontal
+		// The height is captured once here, so every target stays on this horizontal
 		// plane.
 		height = transform.position.y;
 		swimDir = Vector3.zero;
@@ -25,7 +25,7 @@ public class AIFish : MonoBehaviour {
 			return;
 		}
 		
-		swimTarget = centerAround.position;
+		swimTarget = new Vector3(centerAround.position.x, height, centerAround.position.z);
 	}
 	
 	// returns a random point on a disc around the center

@@ -853,9 +853,7 @@ public class MothHeadController : MonoBehaviour
             animationController.Walk();
             currentWalkDirection = WalkDirection.DEFAULT;
             startOfState = false;
-            // Zero means Time.time is already past the start plus the delay, so the free locked
-            // walk trots from its first frames.
-            walkTimeStart = 0;
+            walkTimeStart = Time.time;
             walkState = WalkState.WALKING;
         }
         

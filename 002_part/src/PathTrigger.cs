@@ -16,8 +16,5 @@ public class PathTrigger : BaseTrigger
 
         // The path is looked up by name, so pathName must match an existing iTweenPath.
         iTween.MoveTo(objectToFollowPath, iTween.Hash("path", iTweenPath.GetPath(pathName), "time", time, "orienttopath", orientToPath, "looptype", iTween.LoopType.none, "easetype", easeType));
-        // This starts a second move along the same path, so the object receives two tweens at
-        // once.
-        objectToFollowPath.MoveTo(iTweenPath.GetPath(pathName), time, 0);
     }
 }
