@@ -178,7 +178,7 @@ public class CoreTests : SceneTest
             Engine.Step();
             Vector3 p = fish.transform.position;
             Assert.Equal(-1f, p.y, 3);
-            farthest = Mathf.Max(farthest, Vector3.Distance(p, centre.position));
+            farthest = Mathf.Max(farthest, Vector3.Distance(p, start));
         }
         Assert.True(Vector3.Distance(start, fish.transform.position) > 0.1f);
         Assert.InRange(farthest, 0.5f, fish.swimRadius + 1f);
