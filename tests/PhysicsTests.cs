@@ -79,8 +79,9 @@ public class PhysicsTests : SceneTest
         Engine.Run(1);
         Assert.True(rig.head.transform.position.z > 1);
         Assert.Equal(0f, rig.head.transform.position.y, 4);
-        Engine.Run(9);
-        Assert.True(rig.head.transform.position.y < -1);
+        // past the edge it falls from rest, not with the speed gathered on the ground
+        Engine.Run(5.5f);
+        Assert.InRange(rig.head.transform.position.y, -1, -0.1f);
     }
 
     [Fact]
@@ -93,7 +94,7 @@ public class PhysicsTests : SceneTest
         rig.mothController.CaughtInWeb(web);
         Assert.False(rig.moth.GetComponent<CharacterController>().enabled);
         Assert.Equal(0.5f, rig.moth.GetComponent<SphereCollider>().radius);
-        Assert.Same(rig.moth.collider, web.attachedCollider);
+        Assert.Same(rig.moth.GetComponent<SphereCollider>(), web.attachedCollider);
         Input.SetAxis("Vertical", 1);
         Engine.Run(1);
         Assert.Equal(new Vector3(3, 0.5f, 0), rig.moth.transform.position);
@@ -139,12 +140,19 @@ public class PhysicsTests : SceneTest
         foreach (AudioTrigger t in new[] { startup, interactive, other, waiting }) { t.InteractiveTrigger(); t.OutsideTrigger(); }
         Assert.Equal(new[] { false, true, false, false }, new[] { startup.source.isPlaying, interactive.source.isPlaying, other.source.isPlaying, waiting.source.isPlaying });
         Engine.Run(0.4f);
+        other.OutsideTrigger();
         Assert.False(other.source.isPlaying);
         Engine.Run(0.2f);
         Assert.True(other.source.isPlaying);
         Assert.False(other.IsActivated() || other.collider.enabled);
         other.source.Stop();
         other.OutsideTrigger();
+        Engine.Run(1);
+        Assert.False(other.source.isPlaying);
+        // disabled while its delay runs, it does not fire
+        other.Activate();
+        other.OutsideTrigger();
+        other.Disable();
         Engine.Run(1);
         Assert.False(other.source.isPlaying);
         waiting.Activate();

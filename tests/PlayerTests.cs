@@ -489,9 +489,13 @@ public class PlayerTests : SceneTest
         poi.showTarget = rig.head.transform;
         poi.clip2Play = PlayerRig.Clip("pan", 5);
         poi.oneShot = false;
-        Engine.Run(1);
+        poi.delay = 0.5f;
+        // pressed in the frame after the delay's time has run out
+        Engine.Run(0.5f, 0.25f);
         Input.SetKey(KeyCode.Escape, true);
-        Engine.Run(2.3f);
+        Engine.Run(1);
+        Assert.True(Fade(rig) > 0.5f);
+        Engine.Run(1.3f);
         Assert.True(cam.parent == rig.root.transform && rig.mothController.enabled && poi.gameObject.active);
     }
 

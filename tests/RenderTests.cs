@@ -65,17 +65,16 @@ public class RenderTests : SceneTest
     [Fact]
     public void CameraFadeHoldsBlackThenFadesInUnderItsOverlay()
     {
-        CameraFade fade = Add<CameraFade>("Camera");
-        fade.fadeMaterial = new Material(new Shader());
+        // no fade material: the overlay alone shows the fade
+        Add<CameraFade>("Camera");
         Engine.Run(0.9f);
         DrawnLabel overlay = Assert.Single(GUI.labels);
         Near(1, overlay.color.a);
         Assert.Equal(-1000, overlay.depth);
         Assert.Equal(Color.white, overlay.style.normal.background.GetPixel(0, 0));
         Engine.Run(1.1f);
-        Near(0.5f, fade.fadeMaterial.color.a, 0.02f);
+        Near(0.5f, GUI.labels[0].color.a, 0.02f);
         Engine.Run(1.1f);
-        Near(0, fade.fadeMaterial.color.a);
         Assert.Empty(GUI.labels);
     }
 

@@ -143,6 +143,9 @@ IEnumerator Wait (float _time)
             }
             yield return null;
         }
+        // an abort in the frame the time runs out is seen here
+        if (abort)
+            StartCoroutine( Finish() );
     }
  
 void Update() {

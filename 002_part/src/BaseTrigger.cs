@@ -158,6 +158,7 @@ public abstract class BaseTrigger : MonoBehaviour {
 	public void Disable () 
 	{
 		activated = false;
+		StopCoroutine ("DelayActivation");
 		if (GetComponent<Collider>()) {
 			GetComponent<Collider>().enabled = false;
 		}

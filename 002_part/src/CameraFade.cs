@@ -185,7 +185,8 @@ public class CameraFade : MonoBehaviour {
 
         alphaColor = defaultFade;
         alphaColor.a = currentAlpha;
-        fadeMaterial.color = alphaColor;
+        if (fadeMaterial)
+            fadeMaterial.color = alphaColor;
 
         // This runs after currentAlpha is set, so the fade-in starts from startAlpha.
         if (fadeIntoScene)

@@ -43,6 +43,6 @@ public class IntroSceneEnd : MonoBehaviour {
 	}
 
 	public void TitleOut(UIPanelBase panel, EZTransition transition){
-		titlePanel.StartTransition(UIPanelManager.SHOW_MODE.BringInBack);	
+		titlePanel.StartTransition(UIPanelManager.SHOW_MODE.DismissForward);	
 	}
 }

@@ -884,7 +884,7 @@ public class MothController : MonoBehaviour
         GetComponent<SphereCollider>().radius = 0.5f;
         rigidbody.useGravity = true;
 
-        web.AttachToCollider(collider);
+        web.AttachToCollider(GetComponent<SphereCollider>());
     }
     
     /// <summary>

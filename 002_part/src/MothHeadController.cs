@@ -268,8 +268,6 @@ public class MothHeadController : MonoBehaviour
         {
             CheckForMovementFree();
             ApplyGravity();
-            // Gravity keeps accumulating while idle and is never reset here, so downward speed
-            // grows each frame the head stays in this state.
             Vector3 v = new Vector3(0, verticalSpeed, 0);
             v *= Time.deltaTime;
             controller.Move(v);
@@ -630,8 +628,10 @@ public class MothHeadController : MonoBehaviour
 
     private void ApplyGravity()
     {
-        // Gravity is subtracted once per frame per call; it never resets on landing, so
-        // verticalSpeed only ever decreases.
+        // Gravity is subtracted once per frame per call; it starts again from zero while the head
+        // stands on the ground.
+        if (controller.isGrounded)
+            verticalSpeed = 0;
         verticalSpeed -= gravity * Time.deltaTime;
     }
 
