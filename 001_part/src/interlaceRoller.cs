@@ -46,7 +46,7 @@ public class interlaceRoller : MonoBehaviour {
 			light.intensity = flicker;
 			
 			//Set color
-			renderer.material.SetColor ("_TintColor", new Color ((initialColor.r * flicker), (initialColor.g * flicker), (initialColor.b * flicker)));
+			renderer.material.SetColor ("_TintColor", new Color ((initialColor.r * flicker), (initialColor.g * flicker), (initialColor.b * flicker), initialColor.a));
 		}
 		
 		//This make the sounds match the scroll speed

@@ -130,9 +130,8 @@ public class FootstepAudioController : MonoBehaviour
 								fa.footstepIndex = 0;
 							}
 						}
-					} else if (index == 1) {
+					} else if (index == 1 && fa.slideAudio.Count > 0) {
 						if (playType == PlayType.RANDOMIZE) {
-							// Slide lists are not checked for emptiness, unlike footstep lists.
 							int randomIndex = Random.Range(0, fa.slideAudio.Count);
 							slideSource.Stop();
 							slideSource.clip = fa.slideAudio[randomIndex].clip;

@@ -440,6 +440,7 @@ public class MothController : MonoBehaviour
     void GroundWalk()
     {
         SwitchState(MothControllerState.GROUNDWALK);
+        walkState = WalkState.IDLE;
         animationController.GroundIdle();
         soundHook.Land();
     }
@@ -714,10 +715,10 @@ public class MothController : MonoBehaviour
         animationController.Detach();
         controller.enabled = true;
 
-        // Subtracts the local Euler angles, so an x angle of 30 becomes a rotation of -30.
+        // Adding the negated local Euler angles clears x and z and keeps y.
         Vector3 offset = Vector3.zero - transform.localEulerAngles;
         offset.y = 0;
-        transform.Rotate(offset);
+        transform.localEulerAngles += offset;
         lookDirection = transform.forward;
         soundHook.Fly();
     }

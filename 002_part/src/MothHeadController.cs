@@ -730,11 +730,11 @@ public class MothHeadController : MonoBehaviour
             startOfState = false;
         }
 
-        // Unlike the relative-camera idle, this idle still checks for movement and applies gravity
-        // on the same frame as a detach.
+        // As in the relative-camera idle, a detach skips movement and gravity for this frame.
         if (GetDetachInput())
         {
             Detach();
+            return;
         }
 
         CheckForMovement();
