@@ -7,11 +7,11 @@ public class LadyBugLeverTrigger : MonoBehaviour
 	/// </summary>
 	void Fly()
 	{
-		SimpleFlyingAmbient[] sobbols =	gameObject.GetComponentsInChildren<SimpleFlyingAmbient>();
+		SimpleFlyingAmbient[] flyingAmbients =	gameObject.GetComponentsInChildren<SimpleFlyingAmbient>();
 		
-		for (int i=0; i<sobbols.Length; i++)
+		for (int i=0; i<flyingAmbients.Length; i++)
 		{
-			sobbols[i].enabled = true;
+			flyingAmbients[i].enabled = true;
 		}
 	}
 }

@@ -86,7 +86,7 @@ public class MothController : MonoBehaviour
     GameObject interactionPoint;
 
     Vector3 interactionStart;
-    float timeUseD;
+    float timeUsed;
     
     WalkState walkState = WalkState.IDLE;
 
@@ -671,7 +671,7 @@ public class MothController : MonoBehaviour
     /// </summary>
     void UpdateLanding()
     {
-        timeUseD += Time.deltaTime;
+        timeUsed += Time.deltaTime;
     }
 
     /// <summary>
@@ -809,7 +809,7 @@ public class MothController : MonoBehaviour
 
         iTweenExtensions.RotateTo(gameObject, interactionPoint.transform.eulerAngles, landTime, 0);
 
-        timeUseD = 0;
+        timeUsed = 0;
 
         return landTime;
     }

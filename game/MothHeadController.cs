@@ -304,35 +304,33 @@ public class MothHeadController : MonoBehaviour
 
         if (CanMove())
         {
-            // The names are swapped here: horizontalInput holds forward input and verticalInput
-            // holds strafe input, matching the h and v order passed below.
-            float horizontalInput = GetForwardInput();
-            float verticalInput = GetStrafeInput();
+            float verticalInput = GetForwardInput();
+            float horizontalInput = GetStrafeInput();
 
-            if (Mathf.Abs(horizontalInput) > 0.1 || Mathf.Abs(verticalInput) > 0.1)
+            if (Mathf.Abs(verticalInput) > 0.1 || Mathf.Abs(horizontalInput) > 0.1)
             {
-                if (horizontalInput < -0.1)
+                if (verticalInput < -0.1)
                 {
                     if (currentWalkDirection != WalkDirection.BACK)
                     {
                         currentWalkDirection = WalkDirection.BACK;
                     }
                 }
-                else if (horizontalInput > 0.1)
+                else if (verticalInput > 0.1)
                 {
                     if (currentWalkDirection != WalkDirection.FORWARD)
                     {
                         currentWalkDirection = WalkDirection.FORWARD;
                     }
                 }
-                else if (verticalInput < -0.1)
+                else if (horizontalInput < -0.1)
                 {
                     if (currentStrafeDirection != StrafeDirection.LEFT)
                     {
                         currentStrafeDirection = StrafeDirection.LEFT;
                     }
                 }
-                else if (verticalInput > 0.1)
+                else if (horizontalInput > 0.1)
                 {
 
                     if (currentStrafeDirection != StrafeDirection.RIGHT)
@@ -341,7 +339,7 @@ public class MothHeadController : MonoBehaviour
                     }
                 }
 
-                UpdateWalkDirectionCameraRelative(verticalInput, horizontalInput);
+                UpdateWalkDirectionCameraRelative(horizontalInput, verticalInput);
 
                 UpdateMoveSpeed();
                 ApplyGravity();

@@ -64,7 +64,7 @@ public class AnimationTests : SceneTest
         return steps;
     }
 
-    // P11 needs the physics stand-in (ground contact and the ray down).
+    // Footsteps need the physics stand-in (ground contact and the ray down).
     [Fact]
     public void FootstepsPlayTheGroundsStepAndSlideClipsInTurn()
     {

@@ -40,7 +40,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void P9_HeadAndMothPushBodiesAndPushBoundsPullsTheMothBack()
+    public void HeadAndMothPushBodiesAndPushBoundsPullsTheMothBack()
     {
         PlayerRig rig = PlayerRig.Build();
         Rigidbody kicked = Crate(new Vector3(0, 0.6f, 2), Vector3.one);
@@ -85,7 +85,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void P10_CaughtInWebHandsTheMothToPhysics()
+    public void CaughtInWebHandsTheMothToPhysics()
     {
         PlayerRig rig = PlayerRig.Build(PlayerManager.StartState.DETACHED);
         InteractiveCloth web = new GameObject("Web").AddComponent<InteractiveCloth>();
@@ -101,7 +101,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T1_EnterExitBothAndTag()
+    public void TriggerEnterExitBothAndTag()
     {
         AudioTrigger enter = Sound(Vector3.zero, BaseTrigger.TriggerType.TRIGGER);
         AudioTrigger exit = Sound(Vector3.zero, BaseTrigger.TriggerType.TRIGGER);
@@ -124,7 +124,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T1_StartupInteractiveOtherDelayOneShotAndActivation()
+    public void TriggerStartupInteractiveOtherDelayOneShotAndActivation()
     {
         AudioTrigger startup = Sound(Vector3.zero, BaseTrigger.TriggerType.STARTUP);
         AudioTrigger interactive = Sound(Vector3.zero, BaseTrigger.TriggerType.INTERACTIVE);
@@ -161,7 +161,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T1_ChainActivatesThenFiresThenDisables()
+    public void TriggerChainActivatesThenFiresThenDisables()
     {
         AudioTrigger first = Sound(Vector3.zero, BaseTrigger.TriggerType.INTERACTIVE);
         AudioTrigger next = Sound(Vector3.zero, BaseTrigger.TriggerType.OTHER);
@@ -177,7 +177,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T11_WaterValveFiresEachTargetOnceOnFirstEntry()
+    public void WaterValveFiresEachTargetOnceOnFirstEntry()
     {
         WaterValveHandleTrigger valve = Trigger<WaterValveHandleTrigger>(Vector3.zero);
         AudioTrigger a = Sound(new Vector3(10, 0, 0), BaseTrigger.TriggerType.OTHER);
@@ -197,7 +197,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T13_JarTrippedByColliderRunsTheEnding()
+    public void JarTrippedByColliderRunsTheEnding()
     {
         new GameObject("Camera").AddComponent<CameraFade>().fadeMaterial = new Material(new Shader());
         JarTripped jar = Add<JarTripped>("Jar");
@@ -220,7 +220,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void T14_LanriVikSendsWhatEntersToStart()
+    public void LanriVikSendsWhatEntersToStart()
     {
         lanriVik pit = Trigger<lanriVik>(new Vector3(0, -1, 0));
         pit.startPosition = new GameObject("Start").transform;
@@ -239,7 +239,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void A5_GayBeemDropsAFlyingAmbient()
+    public void GayBeemDropsAFlyingAmbient()
     {
         Add<GayBeem>("Beam", new Vector3(0, 0, 0.8f)).gameObject.AddComponent<BoxCollider>().gameObject.AddComponent<Rigidbody>().isKinematic = true;
         SimpleFlyingAmbient fly = Add<SimpleFlyingAmbient>("Fly");
@@ -255,7 +255,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void A7_SpiderSitsOnTheQuarterVertex()
+    public void SpiderSitsOnTheQuarterVertex()
     {
         Cloth web = new GameObject("Web").AddComponent<Cloth>();
         web.vertices = new[] { Vector3.zero, Vector3.one, Vector3.up, Vector3.right, Vector3.left };
@@ -271,7 +271,7 @@ public class PhysicsTests : SceneTest
     }
 
     [Fact]
-    public void A15_VolumetricSoundSitsOnTheNearestBoundsPoint()
+    public void VolumetricSoundSitsOnTheNearestBoundsPoint()
     {
         VolumetricSound alone = Add<VolumetricSound>("Alone");
         Engine.Step();
