@@ -217,7 +217,7 @@ public class CameraFade : MonoBehaviour {
             }
 
         // Only fade-ins wait for the black hold; fade-outs begin immediately.
-        if (((fadeDirection == -1 && currentAlpha > targetAlpha && stayBlackForDuration <= savedDeltaTime) || (fadeDirection == 1 && currentAlpha < targetAlpha)))
+        if ((fadeDirection == -1 && currentAlpha > targetAlpha && stayBlackForDuration <= savedDeltaTime) || (fadeDirection == 1 && currentAlpha < targetAlpha))
         {
 
         // The step is proportional to deltaTime / duration, so the fade is frame-rate independent.

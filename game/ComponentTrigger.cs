@@ -21,7 +21,7 @@ public class ComponentTrigger : BaseTrigger {
 
 		// Zero or negative leaves the components in the new state; a positive delay flips them
 		// back afterwards.
-		if((deactivateAfterTime > 0))
+		if(deactivateAfterTime > 0)
 		{
 			StartCoroutine("Deactivate");
 		}

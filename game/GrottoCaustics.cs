@@ -161,7 +161,7 @@ public class GrottoCaustics : MonoBehaviour {
     {
         // Reuses the existing material while the shader is unchanged, which makes calling this
         // every frame cheap.
-        if ((bool)m2Create && m2Create.shader == s)
+        if (m2Create && m2Create.shader == s)
             return m2Create;
 
         if (!s)
@@ -179,7 +179,7 @@ public class GrottoCaustics : MonoBehaviour {
         m2Create = new Material(s);
         m2Create.hideFlags = HideFlags.DontSave;
 
-        if ((bool)m2Create)
+        if (m2Create)
             return m2Create;
             
         return null;

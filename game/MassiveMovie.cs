@@ -10,7 +10,7 @@ public class MassiveMovie : MonoBehaviour {
 	public IEnumerator Start()
 	{
 		// Scales against 16:9, so a 1920x1080 screen gives an x scale of 1.
-		movie.transform.localScale = new Vector3(((float)Screen.width/(float)Screen.height)/1.777778f,((float)movTexture.width/(float)movTexture.height)/1.7777778f,1);
+		movie.transform.localScale = new Vector3(((float)Screen.width/Screen.height)/1.777778f,((float)movTexture.width/movTexture.height)/1.7777778f,1);
 		renderer.material.mainTexture = movTexture;
 
 		// Waits for the logo animation to finish before the movie starts.

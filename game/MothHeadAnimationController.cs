@@ -17,7 +17,7 @@ public class MothHeadAnimationController : MonoBehaviour
 	
 	void Awake()
 	{
-		mothHeadController = GetComponent<MothHeadController>() as MothHeadController;
+		mothHeadController = GetComponent<MothHeadController>();
 	}
 
 	// Use this for initialization

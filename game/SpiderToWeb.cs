@@ -14,15 +14,13 @@ public class SpiderToWeb : MonoBehaviour
 		
 		// Follows the vertex a quarter of the way into the cloth vertex array every frame; an
 		// empty array throws.
-		int ind = (int)(cloth.vertices.Length/4);
-		Vector3 vert = cloth.vertices[ind];
-		transform.position = vert;
+		int ind = cloth.vertices.Length/4;
+		transform.position = cloth.vertices[ind];
 	}
 	
 	void Update ()
 	{
-		int ind = (int)(cloth.vertices.Length/4);
-		Vector3 vert = cloth.vertices[ind];
-		transform.position = vert;
+		int ind = cloth.vertices.Length/4;
+		transform.position = cloth.vertices[ind];
 	}
 }

@@ -21,7 +21,7 @@ public class TransitionTrigger : BaseTrigger {
 			{
 				// Every frame each target is sent toward the nearest point on the controller
 				// bounds, so it keeps following.
-				targets[i].MoveUpdate(controller.ClosestPointOnBounds((targets[i].transform.position)),time);
+				targets[i].MoveUpdate(controller.ClosestPointOnBounds(targets[i].transform.position),time);
 			}
 			
 		}
