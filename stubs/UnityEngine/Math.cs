@@ -95,10 +95,12 @@ namespace UnityEngine
         static Vector3 RotateDirection(Vector3 from, Vector3 to, float radians)
         {
             Vector3 axis = Cross(from, to);
-            if (axis.sqrMagnitude < 1e-12f)
+            // Too short to normalise: the two are parallel or opposite. Opposite ones turn about the
+            // vertical (its part across from); a vertical from turns about a level axis.
+            if (axis.sqrMagnitude < 1e-10f)
             {
                 if (Dot(from, to) > 0) return from;
-                axis = Cross(from, Mathf.Abs(from.y) < 0.99f ? up : right);
+                axis = Mathf.Abs(from.y) < 0.99f ? up - from * from.y : Cross(from, right);
             }
             return Quaternion.AngleAxis(radians * Mathf.Rad2Deg, axis) * from;
         }
