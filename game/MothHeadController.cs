@@ -367,6 +367,9 @@ public class MothHeadController : MonoBehaviour
     {
         Vector3 camForward = Camera.main.transform.forward;
 		Vector3 camRight = Camera.main.transform.right;
+        // Flattened and renormalised as in the free scheme, so camera pitch does not tilt the move.
+        camForward.y = 0;
+        camForward.Normalize();
 
         targetDirection = h * camRight + v * camForward;
 

@@ -80,7 +80,7 @@ public class PhysicsTests : SceneTest
         Assert.True(rig.head.transform.position.z > 1);
         Assert.Equal(0f, rig.head.transform.position.y, 4);
         // past the edge it falls from rest, not with the speed gathered on the ground
-        Engine.Run(5.5f);
+        Engine.Run(6.5f);
         Assert.InRange(rig.head.transform.position.y, -1, -0.1f);
     }
 

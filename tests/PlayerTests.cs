@@ -83,6 +83,13 @@ public class PlayerTests : SceneTest
         Input.SetKey(KeyCode.LeftShift, true);
         Engine.Run(1);
         Assert.True(Plays(rig.head, "head_walk") && Plays(rig.moth, "moth_walk"));
+        // reversed on the move, it turns round and comes back on the ground
+        start = head.position;
+        Input.SetAxis("Vertical", -1);
+        Engine.Run(1);
+        Near(-along, head.forward);
+        Assert.True(Vector3.Dot(head.position - start, along) < 0);
+        Assert.InRange(head.position.y, -0.01f, 0.01f);
         Input.SetAxis("Vertical", 0);
         Engine.Run(0.1f);
         Assert.True(Plays(rig.head, "head_idle") && Plays(rig.moth, "moth_idle"));
